@@ -73,7 +73,7 @@ public class FunTargetUIManager : MonoBehaviour
     [Tooltip("Glow sprite for bet OK button flashing")]
     public Sprite betOkButtonGlowSprite;
     
-    private FunTargetBetManager betManager;
+    private RouletteUnifiedBetManager betManager;
     private bool hasPreviousBets = false; // Flag to track if there are previous bets available
     private PreviousBetData[] currentPreviousBets; // Store current previous bets data
     private int currentTimerValue; // Track timer value to check if betting is open
@@ -91,10 +91,23 @@ public class FunTargetUIManager : MonoBehaviour
             previousBetsPanel.SetActive(false);
         }
         
-        betManager = FindObjectOfType<FunTargetBetManager>();
+        betManager = FindObjectOfType<RouletteUnifiedBetManager>();
         if (betManager != null)
         {
             betManager.OnTotalBetAmountChanged += OnTotalBetAmountChanged;
+            betManager.OnBalanceUpdated += UpdateScore;
+            betManager.OnBetError += ShowInstructionMessage;
+        }
+
+        // Chip button i selects GameConstants.CHIP_DENOMINATIONS[i]
+        if (chipButtons != null && betManager != null)
+        {
+            for (int i = 0; i < chipButtons.Length && i < GameConstants.CHIP_DENOMINATIONS.Length; i++)
+            {
+                float chipAmount = GameConstants.CHIP_DENOMINATIONS[i];
+                if (chipButtons[i] != null)
+                    chipButtons[i].onClick.AddListener(() => betManager.SelectChip(chipAmount, true));
+            }
         }
 
         // Setup button listeners
@@ -190,9 +203,7 @@ public class FunTargetUIManager : MonoBehaviour
         if (timerText != null)
         {
          
-            // Minutes are always written as 0, so the text is right only for values below 60; 75
-            // would show as "0:75".
-            timerText.text = string.Format("{0}:{1:D2}", 0, timeRemaining);
+            timerText.text = string.Format("{0}:{1:D2}", timeRemaining / 60, timeRemaining % 60);
         }
         
         // Check if Bet OK button should flash based on timer
@@ -600,8 +611,8 @@ public class FunTargetUIManager : MonoBehaviour
         betManager.canPlaceBets = false;
         betManager.SetAllButtonsEnabled(false);
         
-        // Betting stays closed even when no glow sprite is set; only StopTakeButtonFlash leaves it
-        // closed too, so reopening depends on the next OnNewSessionStarted.
+        // Betting stays closed even when no glow sprite is set; taking (OnTakeButtonClicked) reopens
+        // it above the 10 second cut-off, otherwise the next OnNewSessionStarted does.
         if (takeButton != null && takeButtonGlowSprite != null)
         {
             // Start new flash using universal ButtonSpriteFlasher
@@ -712,6 +723,8 @@ public class FunTargetUIManager : MonoBehaviour
         {
             // Unsubscribes so the bet manager does not call back into a destroyed screen.
             betManager.OnTotalBetAmountChanged -= OnTotalBetAmountChanged;
+            betManager.OnBalanceUpdated -= UpdateScore;
+            betManager.OnBetError -= ShowInstructionMessage;
         }
     }
 
@@ -728,6 +741,13 @@ public class FunTargetUIManager : MonoBehaviour
     {
         // Stop flashing when clicked
         StopTakeButtonFlash();
+
+        // Taking reopens betting that the Take flash closed, while the countdown is above the cut-off
+        if (betManager != null && currentTimerValue > 10)
+        {
+            betManager.canPlaceBets = true;
+            betManager.SetAllButtonsEnabled(true);
+        }
         
         FunTargetMainScript funTargetMainScript = FindObjectOfType<FunTargetMainScript>();
         if (funTargetMainScript != null)

@@ -1611,8 +1611,12 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (lastAction.source == BetSource.Grid)
         {
             CellBetInfo gridCellBet = cellBets[lastAction.gridRow, lastAction.gridCol];
-            gridCellBet.totalAmount = 0;
-            gridCellBet.hasActiveBet = false;
+            // Only this entry's chip comes off; at 0 the cell clears
+            gridCellBet.totalAmount -= lastAction.amount;
+            if (gridCellBet.totalAmount <= 0)
+            {
+                gridCellBet.Reset();
+            }
             UpdateGridCellVisual(lastAction.gridRow, lastAction.gridCol);
         }
         else // Outside
@@ -2603,6 +2607,15 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                     }
                     // Numbers other than 0 and 00, and every type not listed above, fall through
                     // to the grid search with the balance check still skipped.
+                    break;
+
+                case "split":
+                    // The 0/00 split is its own button, as in ApplySinglePreviousBet
+                    if (betValue == "0,00" && outsideBets.ContainsKey("0_and_00"))
+                    {
+                        AddOutsideBetDirect("0_and_00", "split", "0,00", amount, skipAmt);
+                        continue;
+                    }
                     break;
             }
             
