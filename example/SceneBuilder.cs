@@ -5,8 +5,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Builds the round screen as the scene would: its objects under an inactive root, with the fields set as the
-/// inspector would set them, then activates the root so Awake runs, and runs the first frame so Start runs.
+/// Builds the round screen as the scene would: its objects under an inactive root (the initializer, which
+/// outlives the scene, under a root of its own), with the fields set as the inspector would set them, then
+/// activates the roots so Awake runs, and runs the first frame so Start runs.
 /// Objects get short names that a player can type (Chip5, BetOk, Take, Red, Dozen2, BetBtn_2_1, ...).
 /// </summary>
 public class SceneBuilder
@@ -24,9 +25,12 @@ public class SceneBuilder
         SceneManager.LoadScene(SceneName);
         Host.Step();
 
+        // The initializer keeps its object across scenes, which the engine allows for root objects only
+        GameObject initializer = new GameObject("GameInitializer");
+        initializer.SetActive(false);
+        initializer.AddComponent<GameInitializer>();
         root = new GameObject("FunTargetScene");
         root.SetActive(false);
-        Child("GameInitializer", root).AddComponent<GameInitializer>();
         Child("EventSystem", root).AddComponent<EventSystem>();
 
         GameObject table = Child("Table", root);
@@ -89,6 +93,7 @@ public class SceneBuilder
             reel.sprites.Add(new Sprite("Reel" + i));
 
         root.SetActive(true);
+        initializer.SetActive(true);
         Host.Step();
     }
 

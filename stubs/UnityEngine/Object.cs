@@ -91,13 +91,12 @@ namespace UnityEngine
             if (obj != null) Host.destroyQueue.Add(obj);
         }
 
-        /// <summary>Keeps the object's root out of scene loads.</summary>
+        /// <summary>Keeps a root object and its children out of scene loads; other objects only get a warning.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject gameObject = target as GameObject ?? ((Component)target).gameObject;
-            Transform root = gameObject.transform;
-            while (root.parent != null) root = root.parent;
-            root.gameObject.kept = true;
+            if (gameObject.transform.parent == null) gameObject.kept = true;
+            else Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
