@@ -328,9 +328,13 @@ public class JobTests
         {
             Bet<PendingWinningBet>("split", "0,00", 20), Bet<PendingWinningBet>("color", "red", 30),
             Bet<PendingWinningBet>("street", "1,2,3", 15), Bet<PendingWinningBet>("number", "00", 5),
+            Bet<PendingWinningBet>("number", "0", 1), Bet<PendingWinningBet>("dozen", "1", 2),
+            Bet<PendingWinningBet>("column", "2", 3), Bet<PendingWinningBet>("even", "even", 4),
+            Bet<PendingWinningBet>("high", "high", 6), Bet<PendingWinningBet>("split", "2,3", 7),
         });
-        Assert.Equal(new[] { "20", "30", "15", "5" }, new[] { "ZeroDoubleZero", "Red", "BetBtn_5_1", "DoubleZero" }.Select(Amount));
-        Assert.Equal(70f, scene.betManager.GetTotalBetAmount());
+        Assert.Equal(new[] { "20", "30", "15", "5", "1", "2", "3", "4", "6" },
+            new[] { "ZeroDoubleZero", "Red", "BetBtn_5_1", "DoubleZero", "Zero", "Dozen1", "Column2", "Even", "High" }.Select(Amount));
+        Assert.Equal(86f, scene.betManager.GetTotalBetAmount()); // "2,3" is no cell's text
     }
 
     [Fact]
