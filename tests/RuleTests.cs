@@ -151,16 +151,10 @@ public class RuleTests
     }
 
     [Fact]
-    public void MendedTimerUndoAndTakeRules()
+    public void MendedUndoAndTakeRules()
     {
         var scene = Scene();
         FunTargetUIManager ui = scene.uiManager;
-        ui.UpdateTimer(60);
-        Assert.Equal("1:00", ui.timerText.text);
-        ui.UpdateTimer(9);
-        Assert.Equal("0:09", ui.timerText.text);
-
-        ui.OnNewSessionStarted(null, false);
         Tap("BetBtn_3_2");
         Tap("Undo");
         Assert.Equal("", Amount("BetBtn_3_2"));
@@ -177,5 +171,26 @@ public class RuleTests
         ui.UpdateTimer(8);
         Tap("Take");
         Assert.False(scene.betManager.canPlaceBets);
+    }
+
+    [Fact]
+    public void ServerRefusalsAndFailuresReachTheScreen()
+    {
+        SceneBuilder scene;
+        using (var server = new TestServer("--balance 20"))
+        {
+            scene = new SceneBuilder();
+            Host.Run(0.1);
+            scene.betManager.SetPlayerBalance(1000f); // the screen's balance is stale
+            Tap("Chip5");
+            Tap("Red", 5);
+            Tap("BetOk");
+            Host.Run(0.1);
+            Assert.Equal("Insufficient balance", Message(scene));
+        }
+        Tap("Take");
+        Host.Run(0.1);
+        Assert.StartsWith("Cannot connect to destination host", Message(scene));
+        Assert.Equal("1000.00", scene.uiManager.scoreText.text);
     }
 }

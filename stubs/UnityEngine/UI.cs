@@ -76,7 +76,7 @@ namespace TMPro
 
 namespace UnityEngine.EventSystems
 {
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerExit, PointerDown, PointerUp, PointerClick }
 
     public class BaseEventData { }
 
