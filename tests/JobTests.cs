@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -14,13 +13,8 @@ public class JobTests
     [Fact]
     public void StartUpLogsEachStepAndSetsTheDeviceUp()
     {
-        var log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        SceneBuilder scene;
-        try { scene = Scene(); } finally { Console.SetOut(console); }
-
-        string text = log.ToString();
+        SceneBuilder scene = null;
+        string text = Logged(() => scene = Scene());
         Assert.Contains("=== GAME OPTIMIZATION STARTUP ===", text);
         Assert.Contains($"screen {UnityEngine.Screen.width}x{UnityEngine.Screen.height}", text);
         Assert.Contains("Audio pool: 10 sources, 0 playing", text);
@@ -365,12 +359,8 @@ public class JobTests
         Assert.Equal(100f, reel.rotationImage.transform.localRotation.eulerAngles.z, 2);
         Assert.Equal("Reel4", reel.centerImage.sprite.name);
 
-        var log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
         reel.sprites.Clear();
-        try { reel.StopAtIndex(1, "joker"); } finally { Console.SetOut(console); }
-        Assert.Contains("Sprites list is empty", log.ToString());
+        Assert.Contains("Sprites list is empty", Logged(() => reel.StopAtIndex(1, "joker")));
         Assert.False(reel.IsAnimating);
     }
 

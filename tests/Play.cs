@@ -25,6 +25,16 @@ static class Play
         return scene;
     }
 
+    /// <summary>What the action logged to the console.</summary>
+    public static string Logged(Action action)
+    {
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
     public static GameObject Find(string name) => GameObject.Find(name);
 
     public static void Tap(string name, int times = 1)

@@ -49,7 +49,7 @@ namespace UnityEngine
                 if (behaviour.started && IsRunning(behaviour)) Send(behaviour, "Update");
 
             foreach (Coroutine routine in coroutines.ToArray())
-                if (!routine.done && routine.yieldedFrame < frame && IsReady(routine.waitingFor, routine)) Advance(routine);
+                if (!routine.done && routine.yieldedFrame < frame && IsReady(routine)) Advance(routine);
 
             foreach (KeyControl key in Keyboard.current.keys) key.wasPressedThisFrame = false;
             // A frame does not end while a web request is in flight, so its answer reaches the coroutine next frame.
@@ -154,9 +154,9 @@ namespace UnityEngine
             return coroutine;
         }
 
-        private static bool IsReady(object waitingFor, Coroutine routine)
+        private static bool IsReady(Coroutine routine)
         {
-            switch (waitingFor)
+            switch (routine.waitingFor)
             {
                 case WaitForSeconds _: return now >= routine.resumeAt - 1e-9;
                 case Coroutine other: return other.done;
