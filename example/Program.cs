@@ -86,6 +86,6 @@ static string State(Button button)
 static void AddAmount(List<string> amounts, GameObject buttonObject)
 {
     TMP_Text text = buttonObject.GetComponentInChildren<TMP_Text>();
-    if (text != null && text.text != "")
+    if (text != null && text.text != "" && buttonObject.GetComponent<Button>() != null)
         amounts.Add($"{buttonObject.name}={text.text}");
 }
