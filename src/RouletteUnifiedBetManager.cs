@@ -1183,8 +1183,8 @@ public class RouletteUnifiedBetManager : MonoBehaviour
             continuousBettingCoroutines[id] = null;
         }
         
-        // Clear long press state
-        isLongPressing[id] = false;
+        // Clear the press; the long-press flag stays set so that the click which follows this
+        // release places no extra chip, and the next press clears it
         buttonPressStartTime.Remove(id);
         
         // Note: We don't call OnGridCellClicked here for buttons that use EventTrigger PointerClick
@@ -1268,7 +1268,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     /// </summary>
     private System.Collections.IEnumerator ContinuousBettingRoutine(string id)
     {
-        // The loop ends when the release or exit handler clears the flag, when betting closes, or
+        // The loop ends when the release or exit handler stops it, when betting closes, or
         // when the next chip would not fit the balance. Each pass places one chip and then waits
         // longPressInterval.
         while (isLongPressing.ContainsKey(id) && isLongPressing[id] && canPlaceBets)
@@ -1765,7 +1765,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         {
             for (int col = 0; col < COLS; col++)
             {
-                CellBetInfo cellBet = cellBets[row, col];
+                CellBetInfo cellBet = cellBets?[row, col]; // null while grid betting is disabled
                 // Only cells with a positive total are reported, even when hasActiveBet is set.
                 if (cellBet != null && cellBet.hasActiveBet && cellBet.totalAmount > 0)
                 {
@@ -1842,7 +1842,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         {
             for (int col = 0; col < COLS; col++)
             {
-                CellBetInfo cellBet = cellBets[row, col];
+                CellBetInfo cellBet = cellBets?[row, col]; // null while grid betting is disabled
                 if (cellBet != null && cellBet.hasActiveBet && cellBet.totalAmount > 0)
                 {
                     GridCellData cellData = gridData[row, col];
@@ -1872,7 +1872,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     public GridCellData GetCellData(int row, int col)
     {
         if (row < 0 || row >= ROWS || col < 0 || col >= COLS) return null;
-        return gridData[row, col];
+        return gridData?[row, col];
     }
     
     /// <summary>
@@ -1881,7 +1881,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     public CellBetInfo GetCellBetInfo(int row, int col)
     {
         if (row < 0 || row >= ROWS || col < 0 || col >= COLS) return null;
-        return cellBets[row, col];
+        return cellBets?[row, col];
     }
     
     /// <summary>

@@ -101,9 +101,9 @@ public class JobTests
         Assert.Equal(0, scene.betManager.GetClickHistoryCount());
         Host.Run(0.3); // chips at 0.5, 0.6 and 0.7 s
         Assert.Equal(3, scene.betManager.GetClickHistoryCount());
-        Host.PointerUp(Find("BetBtn_2_1")); // the click that follows the release places one more, as a tap
+        Host.PointerUp(Find("BetBtn_2_1")); // the click that follows the release places nothing more
         Host.Run(0.5);
-        Assert.Equal("20", Amount("BetBtn_2_1"));
+        Assert.Equal("15", Amount("BetBtn_2_1"));
     }
 
     [Fact]

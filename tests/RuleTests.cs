@@ -171,6 +171,20 @@ public class RuleTests
         ui.UpdateTimer(8);
         Tap("Take");
         Assert.False(scene.betManager.canPlaceBets);
+
+        // A table with no grid prefab or container still submits its outside bets
+        var table = new GameObject("GridlessTable");
+        table.SetActive(false);
+        var gridless = table.AddComponent<RouletteUnifiedBetManager>();
+        gridless.redBlackButtons = scene.betManager.redBlackButtons;
+        table.SetActive(true);
+        Host.Step();
+        gridless.SetPlayerBalance(100f);
+        gridless.SelectChip(5f);
+        Tap("Red");
+        Assert.Equal(new[] { ("color", "red", 5f) }, gridless.GetAllBetsForAPI().Select(b => (b.bet_type, b.bet_value, b.amount)));
+        Assert.Empty(gridless.GetPendingBets());
+        Assert.Null(gridless.GetCellData(0, 0) ?? (object)gridless.GetCellBetInfo(0, 0));
     }
 
     [Fact]
