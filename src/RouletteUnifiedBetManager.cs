@@ -1364,7 +1364,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     /// <summary>
     /// Add a chip bet to a grid cell (can be called multiple times for multiple bets on same cell)
     /// </summary>
-    public void AddChipToCell(int row, int col, float chipAmount, bool skipAmt = false)
+    public void AddChipToCell(int row, int col, float chipAmount, bool skipBalanceCheck = false)
     {
         // Out-of-range cells are ignored silently, without an error event.
         if (row < 0 || row >= ROWS || col < 0 || col >= COLS) return;
@@ -1373,10 +1373,10 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         float currentTotalBet = GetTotalBetAmount();
         float availableBalance = GetAvailableBalance();
         
-        // With skipAmt true the chip is placed whatever the balance, so the table total can end up
-        // above playerBalance. Every later checked placement is then refused until bets are
-        // removed or the balance rises.
-        if (!skipAmt)
+        // With skipBalanceCheck true the chip is placed whatever the balance, so the table total
+        // can end up above playerBalance. Every later checked placement is then refused until bets
+        // are removed or the balance rises.
+        if (!skipBalanceCheck)
         { 
             // Bets on the table are never deducted from playerBalance, so the whole table total
             // plus this chip is compared with the full balance. With a balance of 100 and 95 on
@@ -2391,7 +2391,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     /// <summary>
     /// Add outside bet directly (balance check can be skipped for restored bets)
     /// </summary>
-    private void AddOutsideBetDirect(string key, string betType, string betValue, float chipAmount, bool skipAmt = false)
+    private void AddOutsideBetDirect(string key, string betType, string betValue, float chipAmount, bool skipBalanceCheck = false)
     {
         if (!outsideBets.ContainsKey(key))
         {
@@ -2400,7 +2400,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         }
         
         // Balance check unless skipped
-        if (!skipAmt)
+        if (!skipBalanceCheck)
         {
             float currentTotal = GetTotalBetAmount();
             float available = GetAvailableBalance();
@@ -2436,7 +2436,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     /// <summary>
     /// Find and apply grid bet by searching gridData
     /// </summary>
-    private void FindAndApplyGridBet(string betType, string betValue, float amount, bool skipAmt = false)
+    private void FindAndApplyGridBet(string betType, string betValue, float amount, bool skipBalanceCheck = false)
     {
         // Search for the cell with matching type and values
         if (gridData != null)
@@ -2454,7 +2454,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                         gridData[row, col].numbers == betValue)
                     {
                         // Found the cell, apply the bet
-                        AddChipToCell(row, col, amount, skipAmt);
+                        AddChipToCell(row, col, amount, skipBalanceCheck);
                         return;
                     }
                 }
@@ -2542,9 +2542,9 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (pendingBets == null || pendingBets.Length == 0)
             return;
         
-        // Every bet in this restore is applied with skipAmt set, so the restored total is not
-        // limited by playerBalance and no entry is dropped for balance.
-        bool skipAmt = true;
+        // Every bet in this restore is applied with skipBalanceCheck set, so the restored total is
+        // not limited by playerBalance and no entry is dropped for balance.
+        bool skipBalanceCheck = true;
         foreach (var pendingBet in pendingBets)
         {
             string betType = pendingBet.bet_type;
@@ -2558,7 +2558,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                     string dozenKey = "dozen_" + betValue;
                     if (outsideBets.ContainsKey(dozenKey))
                     {
-                        AddOutsideBetDirect(dozenKey, "dozen", betValue, amount, skipAmt);
+                        AddOutsideBetDirect(dozenKey, "dozen", betValue, amount, skipBalanceCheck);
                     }
                     continue;
                     
@@ -2566,7 +2566,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                     string columnKey = "column_" + betValue;
                     if (outsideBets.ContainsKey(columnKey))
                     {
-                        AddOutsideBetDirect(columnKey, "column", betValue, amount, skipAmt);
+                        AddOutsideBetDirect(columnKey, "column", betValue, amount, skipBalanceCheck);
                     }
                     continue;
                     
@@ -2574,7 +2574,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                     string colorKey = "color_" + betValue;
                     if (outsideBets.ContainsKey(colorKey))
                     {
-                        AddOutsideBetDirect(colorKey, "color", betValue, amount, skipAmt);
+                        AddOutsideBetDirect(colorKey, "color", betValue, amount, skipBalanceCheck);
                     }
                     continue;
                     
@@ -2582,7 +2582,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 case "odd":
                     if (outsideBets.ContainsKey(betType))
                     {
-                        AddOutsideBetDirect(betType, betType, betType, amount, skipAmt);
+                        AddOutsideBetDirect(betType, betType, betType, amount, skipBalanceCheck);
                     }
                     continue;
                     
@@ -2590,19 +2590,19 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 case "high":
                     if (outsideBets.ContainsKey(betType))
                     {
-                        AddOutsideBetDirect(betType, betType, betType, amount, skipAmt);
+                        AddOutsideBetDirect(betType, betType, betType, amount, skipBalanceCheck);
                     }
                     continue;
                     
                 case "number":
                     if (betValue == "0" && outsideBets.ContainsKey("0"))
                     {
-                        AddOutsideBetDirect("0", "number", "0", amount, skipAmt);
+                        AddOutsideBetDirect("0", "number", "0", amount, skipBalanceCheck);
                         continue;
                     }
                     else if (betValue == "00" && outsideBets.ContainsKey("00"))
                     {
-                        AddOutsideBetDirect("00", "number", "00", amount, skipAmt);
+                        AddOutsideBetDirect("00", "number", "00", amount, skipBalanceCheck);
                         continue;
                     }
                     // Numbers other than 0 and 00, and every type not listed above, fall through
@@ -2613,14 +2613,14 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                     // The 0/00 split is its own button, as in ApplySinglePreviousBet
                     if (betValue == "0,00" && outsideBets.ContainsKey("0_and_00"))
                     {
-                        AddOutsideBetDirect("0_and_00", "split", "0,00", amount, skipAmt);
+                        AddOutsideBetDirect("0_and_00", "split", "0,00", amount, skipBalanceCheck);
                         continue;
                     }
                     break;
             }
             
             // Try to find in gridData
-            FindAndApplyGridBet(betType, betValue, amount, skipAmt);
+            FindAndApplyGridBet(betType, betValue, amount, skipBalanceCheck);
         }
     }
 
