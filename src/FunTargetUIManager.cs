@@ -61,7 +61,7 @@ public class FunTargetUIManager : MonoBehaviour
     
     [Header("Reapply Button Flash Settings")]
     [Tooltip("Flash interval in seconds")]
-    public float reapplyFlashInterval = 0.5f;
+    public float reapplyFlashInterval = GameConstants.BUTTON_FLASH_INTERVAL;
     [Tooltip("Glow sprite for reapply button flashing")]
     public Sprite reapplyButtonGlowSprite;
     
@@ -191,7 +191,7 @@ public class FunTargetUIManager : MonoBehaviour
         currentTimerValue = timeRemaining;
         // At 10 seconds or less betting closes for the rest of the round; nothing here reopens it
         // until OnNewSessionStarted runs.
-        if (timeRemaining <= 10)
+        if (timeRemaining <= GameConstants.AUTO_BET_TIME_THRESHOLD)
         {
             // betManager is used without a null check here, so UpdateTimer must not be called
             // before Start has found a bet manager.
@@ -694,12 +694,12 @@ public class FunTargetUIManager : MonoBehaviour
             return;
         
         // Check if conditions are met for flashing
-        bool hasBetAmountAbove5 = betManager.GetTotalBetAmount() >= 5f;
+        bool hasMinimumBet = betManager.GetTotalBetAmount() >= GameConstants.MINIMUM_BET_AMOUNT;
         // Strictly greater: at exactly 10 seconds betting is already closed by UpdateTimer.
-        bool hasTimerAbove10 = currentTimerValue > 10;
+        bool hasTimerAboveThreshold = currentTimerValue > GameConstants.AUTO_BET_TIME_THRESHOLD;
         
         // Check start conditions: timer > 10 AND bet amount >= 5 AND no bets placed this session
-        if (hasBetAmountAbove5 && hasTimerAbove10 && !betPlacedThisSession && betManager.canPlaceBets)
+        if (hasMinimumBet && hasTimerAboveThreshold && !betPlacedThisSession && betManager.canPlaceBets)
         {
             // Start flashing if conditions are met and not already flashing
             if (!ButtonSpriteFlasher.IsFlashing(betOkButton))
@@ -743,7 +743,7 @@ public class FunTargetUIManager : MonoBehaviour
         StopTakeButtonFlash();
 
         // Taking reopens betting that the Take flash closed, while the countdown is above the cut-off
-        if (betManager != null && currentTimerValue > 10)
+        if (betManager != null && currentTimerValue > GameConstants.AUTO_BET_TIME_THRESHOLD)
         {
             betManager.canPlaceBets = true;
             betManager.SetAllButtonsEnabled(true);

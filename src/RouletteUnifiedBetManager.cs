@@ -120,17 +120,17 @@ public class RouletteUnifiedBetManager : MonoBehaviour
 
     [Header("Auto-Confirm Settings")]
     [Tooltip("Minimum bet amount for auto-confirm")]
-    public float autoConfirmMinAmount = 5f;
+    public float autoConfirmMinAmount = GameConstants.MINIMUM_BET_AMOUNT;
 
     [Tooltip("Time threshold in seconds for auto-confirm (when time remaining <= this)")]
-    public int autoConfirmTimeThreshold = 10;
+    public int autoConfirmTimeThreshold = GameConstants.AUTO_BET_TIME_THRESHOLD;
 
     [Header("Betting Configuration")]
     [Tooltip("Currently selected chip amount (1, 5, 10, 50, 100, 500, 1000, 5000)")]
     public float selectedChipAmount = 1f;
     
     [Tooltip("Minimum bet amount")]
-    public float minimumBet = 5f;
+    public float minimumBet = GameConstants.MINIMUM_BET_AMOUNT;
     
     [Tooltip("Whether betting is currently allowed (not in last 15 seconds)")]
     public bool canPlaceBets = true;
@@ -217,18 +217,18 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     
     [Header("Long Press Settings")]
     [Tooltip("Duration in seconds before long press triggers")]
-    public float longPressDuration = 0.5f;
+    public float longPressDuration = GameConstants.LONG_PRESS_DURATION;
     
     [Tooltip("Interval in seconds between rapid bets during long press")]
-    public float longPressInterval = 0.1f;
+    public float longPressInterval = GameConstants.LONG_PRESS_BET_INTERVAL;
 
     [Header("Mobile Scale")]
     [Tooltip("Drag the main/super component (Transform) to scale on mobile. If unset, scales this GameObject.")]
     public Transform mainComponentToScale;
     [Tooltip("Scale on X axis for phones only. Tablets and desktop stay at 1.")]
-    public float mobileScaleX = 1.1f;
+    public float mobileScaleX = GameConstants.MOBILE_GRID_SCALE;
     [Tooltip("Screen diagonal in inches: below = phone (scale), at or above = tablet/other (no scale). DPI unknown = treated as tablet.")]
-    public float phoneMaxDiagonalInches = 6.9f;
+    public float phoneMaxDiagonalInches = GameConstants.MOBILE_SCREEN_DIAGONAL_THRESHOLD;
     [Tooltip("If true, always apply mobile scale (useful for testing in Editor).")]
     public bool forceMobileScaleForTesting = false;
 
@@ -896,7 +896,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (dozenButtons != null)
         {
             // Only the first three entries are used, in Inspector order, so index 0 is dozen 1.
-            for (int i = 0; i < Mathf.Min(dozenButtons.Length, 3); i++)
+            for (int i = 0; i < Mathf.Min(dozenButtons.Length, GameConstants.ROULETTE_DOZEN_COUNT); i++)
             {
                 if (dozenButtons[i] != null)
                 {
@@ -910,7 +910,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (evenOddButtons != null)
         {
             // Index 0 is even and index 1 is odd; further entries are ignored.
-            for (int i = 0; i < Mathf.Min(evenOddButtons.Length, 2); i++)
+            for (int i = 0; i < Mathf.Min(evenOddButtons.Length, GameConstants.ROULETTE_EVEN_ODD_COUNT); i++)
             {
                 if (evenOddButtons[i] != null)
                 {
@@ -924,7 +924,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (lowHighButtons != null)
         {
             // Index 0 is low and index 1 is high; further entries are ignored.
-            for (int i = 0; i < Mathf.Min(lowHighButtons.Length, 2); i++)
+            for (int i = 0; i < Mathf.Min(lowHighButtons.Length, GameConstants.ROULETTE_HIGH_LOW_COUNT); i++)
             {
                 if (lowHighButtons[i] != null)
                 {
@@ -938,7 +938,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (redBlackButtons != null)
         {
             // Index 0 is red and index 1 is black, stored under "color_red" and "color_black".
-            for (int i = 0; i < Mathf.Min(redBlackButtons.Length, 2); i++)
+            for (int i = 0; i < Mathf.Min(redBlackButtons.Length, GameConstants.ROULETTE_RED_BLACK_COUNT); i++)
             {
                 if (redBlackButtons[i] != null)
                 {
@@ -953,7 +953,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         if (columnButtons != null)
         {
             // Only the first three entries are used, so index 0 is column 1.
-            for (int i = 0; i < Mathf.Min(columnButtons.Length, 3); i++)
+            for (int i = 0; i < Mathf.Min(columnButtons.Length, GameConstants.ROULETTE_COLUMN_COUNT); i++)
             {
                 if (columnButtons[i] != null)
                 {
@@ -2065,9 +2065,9 @@ public class RouletteUnifiedBetManager : MonoBehaviour
             string trimmed = numStr.Trim();
             if (trimmed == "00")
             {
-                indices.Add(37); // 00 is at index 37
+                indices.Add(GameConstants.ROULETTE_SPECIAL_00_INDEX);
             }
-            else if (int.TryParse(trimmed, out int num) && num >= 0 && num <= 36)
+            else if (int.TryParse(trimmed, out int num) && num >= 0 && num <= GameConstants.ROULETTE_NUMBERS)
             {
                 indices.Add(num);
             }
@@ -2109,7 +2109,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 // Column 3: 3,6,9,12,15,18,21,24,27,30,33,36 (indices 3,6,9,...,36)
                 int columnNum = int.Parse(betValue);
                 // Column 2 yields 2, 5, 8, … 35; each column steps by 3 and stops at 36.
-                for (int i = columnNum; i <= 36; i += 3)
+                for (int i = columnNum; i <= GameConstants.ROULETTE_NUMBERS; i += GameConstants.ROULETTE_COLUMN_COUNT)
                 {
                     indices.Add(i);
                 }
@@ -2134,7 +2134,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 
             case "even":
                 // 2,4,6,8,...,36 (indices 2,4,6,...,36)
-                for (int i = 2; i <= 36; i += 2)
+                for (int i = 2; i <= GameConstants.ROULETTE_NUMBERS; i += 2)
                 {
                     indices.Add(i);
                 }
@@ -2142,7 +2142,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 
             case "odd":
                 // 1,3,5,7,...,35 (indices 1,3,5,...,35)
-                for (int i = 1; i <= 36; i += 2)
+                for (int i = 1; i <= GameConstants.ROULETTE_NUMBERS; i += 2)
                 {
                     indices.Add(i);
                 }
@@ -2158,7 +2158,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 
             case "high":
                 // 19-36
-                for (int i = 19; i <= 36; i++)
+                for (int i = 19; i <= GameConstants.ROULETTE_NUMBERS; i++)
                 {
                     indices.Add(i);
                 }
@@ -2494,9 +2494,9 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         {
             // This is the same mapping as GetButtonIndicesForNumbers: "00" is 37 and 0–36 map to
             // themselves. Anything else leaves −1 and is only logged.
-            buttonIndex = 37; // 00 is at index 37
+            buttonIndex = GameConstants.ROULETTE_SPECIAL_00_INDEX;
         }
-        else if (int.TryParse(winningNumber, out int number) && number >= 0 && number <= 36)
+        else if (int.TryParse(winningNumber, out int number) && number >= 0 && number <= GameConstants.ROULETTE_NUMBERS)
         {
             buttonIndex = number; // Numbers 0-36 map directly to indices 0-36
         }
