@@ -193,10 +193,10 @@ public class CenterSpriteReel : MonoBehaviour
         // Starts from the last end angle, which stays unwrapped, so rotation keeps accumulating
         // across spins.
         float theta0 = currentZRotation;
-        // Extra full turns (in full 360° steps) along spin direction.
-        float full360Steps = Mathf.Max(0f, minFullRotations) * 360f;
+        // Least sweep in degrees: the minimum full turns along spin direction.
+        float minTravelDegrees = Mathf.Max(0f, minFullRotations) * 360f;
         // Fixed clockwise spin: always rotate toward decreasing Z (e.g., 360 -> 0), never toward 720.
-        float rotationEnd = ComputeRotationEndAlongSpin(theta0, targetZRotation, full360Steps);
+        float rotationEnd = ComputeRotationEndAlongSpin(theta0, targetZRotation, minTravelDegrees);
 
         while (Time.time - startTime < totalDuration)
         {
@@ -223,7 +223,7 @@ public class CenterSpriteReel : MonoBehaviour
         }
     }
 
-    private System.Collections.IEnumerator PlayRoutineWithStop(Sprite[] frames, int repeats, float duration, int stopAtIndex, string targetImage)
+    private System.Collections.IEnumerator PlayRoutineWithStop(Sprite[] frames, int repeats, float totalDuration, int stopAtIndex, string targetImage)
     {
         if (frames == null || frames.Length == 0 || stopAtIndex < 0 || stopAtIndex >= frames.Length)
         {
@@ -236,7 +236,6 @@ public class CenterSpriteReel : MonoBehaviour
         float targetZRotation = GetZRotationValue(stopAtIndex);
 
         // Calculate normal frame time for continuous spinning
-        float totalDuration = duration;
         int totalFrames = frames.Length * repeats;
         // Example 10 sprites, 3 repeats, 7 s: 30 frames, about 0.233 s each.
         float frameTime = totalFrames > 0 ? totalDuration / totalFrames : totalDuration;
@@ -254,7 +253,6 @@ public class CenterSpriteReel : MonoBehaviour
         }
 
         // Sprite cycle: steady cadence until wall-clock reaches totalDuration (same as rotation)
-        int framesPlayed = 0;
         for (int r = 0; r < repeats; r++)
         {
             for (int i = 0; i < frames.Length; i++)
@@ -269,7 +267,6 @@ public class CenterSpriteReel : MonoBehaviour
                     imageComponent.sprite = frames[i];
                 }
 
-                framesPlayed++;
                 float remaining = totalDuration - elapsedTime;
                 float waitTime = Mathf.Min(frameTime, remaining);
                 if (waitTime > 0f)

@@ -147,7 +147,7 @@ public class FunTargetUIManager : MonoBehaviour
         {
             GameObject selectedObject = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
             if (selectedObject.GetComponent<InputField>() != null || 
-                selectedObject.GetComponent<TMPro.TMP_InputField>() != null)
+                selectedObject.GetComponent<TMP_InputField>() != null)
             {
                 return; // User is typing, don't intercept keyboard input
             }
@@ -539,7 +539,7 @@ public class FunTargetUIManager : MonoBehaviour
                 StopReapplyButtonFlash();
             }
         }
-        else if (showReapplyButton)
+        else
         {
             // Show Previous Sessions button
             if (reapplyBetsButton != null)

@@ -132,7 +132,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     [Tooltip("Minimum bet amount")]
     public float minimumBet = GameConstants.MINIMUM_BET_AMOUNT;
     
-    [Tooltip("Whether betting is currently allowed (not in last 15 seconds)")]
+    [Tooltip("Whether betting is currently allowed (not in last 10 seconds)")]
     public bool canPlaceBets = true;
     
     [Header("Previous Bets")]
@@ -232,12 +232,12 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     [Tooltip("If true, always apply mobile scale (useful for testing in Editor).")]
     public bool forceMobileScaleForTesting = false;
 
-    // PERFORMANCE: Cached text components to avoid GetComponent calls on every update
+    // Cached text components to avoid GetComponent calls on every update
     private Dictionary<GameObject, Component> textComponentCache = new Dictionary<GameObject, Component>();
     
     void Start()
     {
-        // CRITICAL: Prevent double initialization
+        // Prevent double initialization
         if (isInitialized)
         {
             Debug.LogWarning("RouletteUnifiedBetManager already initialized. Skipping.");
@@ -281,7 +281,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         buttonPressStartTime.Clear();
         isLongPressing.Clear();
         
-        // CRITICAL: Reset initialization flag to prevent duplicate grids
+        // Reset initialization flag to prevent duplicate grids
         isInitialized = false;
     }
 
@@ -812,7 +812,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                         // An Image with alpha 0 is still hit by UI raycasts, so the cell stays
                         // invisible but tappable until a bet turns it white.
                         btnImg.color = new Color(1f, 1f, 1f, 0f); // Fully transparent
-                        btnImg.raycastTarget = true; // CRITICAL: Must be true to receive clicks
+                        btnImg.raycastTarget = true; // Must be true to receive clicks
                     }
                     
                     // Clear button text initially (will show bet amount when placed)
@@ -1033,7 +1033,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
                 if (btnImg != null)
                 {
                     btnImg.color = new Color(1f, 1f, 1f, 0f); // Fully transparent
-                    btnImg.raycastTarget = true; // CRITICAL: Must be true to receive clicks
+                    btnImg.raycastTarget = true; // Must be true to receive clicks
                 }
                 
                 // Hide text initially
@@ -1049,7 +1049,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
     {
         if (buttonObj == null) return;
 
-        // PERFORMANCE: Use cached text component reference
+        // Use cached text component reference
         Component cachedText;
         // A cached component is reused without a fresh lookup. A button with neither text type is
         // never cached, so its child search repeats on every call.
@@ -1400,14 +1400,12 @@ public class RouletteUnifiedBetManager : MonoBehaviour
 
         // Get cell data to store bet details
         GridCellData cellData = gridData[row, col];
-        BetSource source = BetSource.Grid;
         string betKey = $"grid_{row}_{col}";
         string betType = cellData?.betType ?? "unknown";
         string betValue = cellData?.numbers ?? "";
         
         // Add to unified click history with specific bet details
-        var historyEntry = new UnifiedBetHistoryEntry(source, betKey, betType, betValue, chipAmount, row, col);
-        clickHistory.Add(historyEntry);
+        clickHistory.Add(new UnifiedBetHistoryEntry(BetSource.Grid, betKey, betType, betValue, chipAmount, row, col));
         
         // Update visual (shows total amount, updates with each click)
         UpdateGridCellVisual(row, col);
@@ -1523,14 +1521,13 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         betInfo.totalAmount += chipAmount;
 
         // Add to unified click history with specific bet details
-        var historyEntry = new UnifiedBetHistoryEntry(
+        clickHistory.Add(new UnifiedBetHistoryEntry(
             BetSource.Outside,
             key,
             betType,
             betValue,
             chipAmount
-        );
-        clickHistory.Add(historyEntry);
+        ));
 
         // Update visual
         UpdateOutsideBetVisual(key);
@@ -1625,10 +1622,9 @@ public class RouletteUnifiedBetManager : MonoBehaviour
             {
                 OutsideBetInfo betInfo = outsideBets[lastAction.betKey];
                 
-                float amount = lastAction.amount;
                 // An outside undo removes exactly this entry's amount. A result at or below zero
                 // is clamped to 0 and the button is hidden.
-                betInfo.totalAmount -= amount;
+                betInfo.totalAmount -= lastAction.amount;
                 
                 // When totalAmount reaches 0, clear button display
                 if (betInfo.totalAmount <= 0)
@@ -2283,7 +2279,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
             return;
         }
         
-        // CRITICAL: Check if betting is still open
+        // Check if betting is still open
         if (!canPlaceBets)
         {
             // While betting is closed nothing is applied, not even the entries that would fit the
@@ -2417,14 +2413,13 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         
         
         // Add to unified click history with specific bet details
-        var historyEntry = new UnifiedBetHistoryEntry(
+        clickHistory.Add(new UnifiedBetHistoryEntry(
             BetSource.Outside,
             key,
             betType,
             betValue,
             chipAmount
-        );
-        clickHistory.Add(historyEntry);
+        ));
 
         // Update visual
         UpdateOutsideBetVisual(key);
@@ -2464,7 +2459,7 @@ public class RouletteUnifiedBetManager : MonoBehaviour
         }
     }
     #endregion
-    #region Public method reset result button flash
+    #region Winning Number Flash
 
     /// <summary>
     /// Flash the button with winning number color (weaker green for specificBet end state)
